@@ -103,8 +103,7 @@ namespace GMWebServer
         public object GetStructure(byte[] _buff, Type _type)
         {
             int size = Marshal.SizeOf(_type);
-            // Always reads from the start of StorageBuffer.
-            Marshal.Copy(StorageBuffer, 0, Raw, size);
+            Marshal.Copy(_buff, 0, Raw, size);
             object result = Marshal.PtrToStructure(Raw, _type);
 
             return result;
