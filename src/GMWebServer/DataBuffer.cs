@@ -66,19 +66,27 @@ namespace GMWebServer
             Tell           = 0;
         }
 
+        ~DataBuffer()
+        {
+            if ( Raw != IntPtr.Zero )
+            {
+                Marshal.FreeHGlobal(Raw);
+            }
+        }
+
         /// <summary>
         /// Contents are not kept: both buffers are always replaced with new, zeroed ones of _size
         /// bytes.
         /// </summary>
         public void Resize(int _size)
         {
+            if ( Raw != IntPtr.Zero )
+            {
+                Marshal.FreeHGlobal(Raw);
+                Raw = IntPtr.Zero;
+            }
             if ( _size > BufferSize )
             {
-                if ( Raw != IntPtr.Zero )
-                {
-                    Marshal.FreeHGlobal(Raw);
-                    Raw = IntPtr.Zero;
-                }
                 StorageBuffer = null;
             }
 
@@ -94,7 +102,7 @@ namespace GMWebServer
         public byte[] CopyStructure(object _struct)
         {
             int size = Marshal.SizeOf(_struct);
-            Marshal.StructureToPtr(_struct, Raw, true);
+            Marshal.StructureToPtr(_struct, Raw, false);
             Marshal.Copy(Raw, StorageBuffer, 0, size);
 
             return StorageBuffer;

@@ -302,6 +302,7 @@ namespace GMWebServer
 			}
 			catch
 			{
+				IPs = new IPAddress[0];
 				return IPAddress.Parse("127.0.0.1");
 			}
 		}
@@ -422,8 +423,9 @@ namespace GMWebServer
 					}
 				}
 			}
-			catch
+			catch (Exception _ex)
 			{
+				Console.WriteLine(_ex.ToString());
 			}
 		}
 
@@ -460,6 +462,7 @@ namespace GMWebServer
 			catch (Exception _ex)
 			{
 				Console.WriteLine(_ex.ToString());
+				((KeyValuePair<IPAddress, TcpClient>)stateInfo).Value.Close();
 			}
 		}
 
@@ -511,7 +514,7 @@ namespace GMWebServer
 
 				//normalize
 				string _full_path = Path.GetFullPath(_f);
-				string _web_root = Path.GetFullPath(Program.WebRoot);
+				string _web_root = Path.GetFullPath(Program.WebRoot).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
 				//refuse paths outside the web root
 				if (!_full_path.StartsWith(_web_root))
@@ -597,7 +600,7 @@ namespace GMWebServer
 
 				//normalize
 				string _full_path = Path.GetFullPath(_f);
-				string _web_root = Path.GetFullPath(Program.WebRoot);
+				string _web_root = Path.GetFullPath(Program.WebRoot).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
 				//refuse paths outside the web root
 				if (!_full_path.StartsWith(_web_root))

@@ -129,10 +129,11 @@ namespace GMWebServer.Tests
             Assert.Contains("/missing&lt;.html", missing);
             Assert.NotNull(LogRow("127.0.0.1", "ERROR: /missing<.html"));
 
-            File.WriteAllText(Path.Combine(Path.GetDirectoryName(Program.WebRoot), "outside.txt"), "secret");
-            string outside = Encoding.UTF8.GetString(Send("GET /../outside.txt HTTP/1.1\r\n\r\n"));
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(Program.WebRoot), "root-outside.txt"), "secret");
+            string outside = Encoding.UTF8.GetString(Send("GET /../root-outside.txt HTTP/1.1\r\n\r\n"));
             Assert.StartsWith("HTTP/1.1 404 Not Found", outside);
             Assert.DoesNotContain("secret", outside);
+            Assert.StartsWith("HTTP/1.1 404 Not Found", Encoding.UTF8.GetString(Send("HEAD /../root-outside.txt HTTP/1.1\r\n\r\n")));
         }
 
         [Fact]
