@@ -361,8 +361,8 @@ namespace GMWebServer
 
 						//Check CIDR list
 						string _ip = _client.Client.RemoteEndPoint.ToString();
-						int _dot_pos = _ip.IndexOf(':');
-						if (_dot_pos > 0) _ip = _ip.Substring(0, _dot_pos);
+						int _colon_pos = _ip.IndexOf(':');
+						if (_colon_pos > 0) _ip = _ip.Substring(0, _colon_pos);
 						
 						uint _decodedIP;
 						bool allow = false;
