@@ -141,7 +141,7 @@ namespace GMWebServer
 		
 		public yyWebServer()
 		{
-			Buff = new DataBuffer(1048576);
+			Buff = new DataBuffer();
 			mutex = new ReaderWriterLock();
 
 			CIDRList = new List<KeyValuePair<uint,uint>>();
@@ -248,7 +248,7 @@ namespace GMWebServer
 			string[] _list = _CIDR_List.Split(new char[] { ',', ';', '\n' } );
 			for (int i = 0; i < _list.Length; i++) _list[i] = _list[i].Trim();
 				
-			mutex.AcquireWriterLock(-1);
+			mutex.AcquireWriterLock(Timeout.Infinite);
 			try
 			{
 				List<KeyValuePair<uint, uint>> _newList = new List<KeyValuePair<uint,uint>>();
@@ -303,7 +303,7 @@ namespace GMWebServer
 			catch
 			{
 				IPs = new IPAddress[0];
-				return IPAddress.Parse("127.0.0.1");
+				return IPAddress.Loopback;
 			}
 		}
 
@@ -340,7 +340,7 @@ namespace GMWebServer
 			}
 
 			//Loopback too
-			ThreadPool.QueueUserWorkItem(new WaitCallback(GMWebServer.yyWebServer.ServerThread), new Wrapper(IPAddress.Parse("127.0.0.1"), this));
+			ThreadPool.QueueUserWorkItem(new WaitCallback(GMWebServer.yyWebServer.ServerThread), new Wrapper(IPAddress.Loopback, this));
 		}
 			
 		private static void ServerThread(Object stateInfo)
@@ -386,7 +386,7 @@ namespace GMWebServer
 								}
 								else
 								{
-									_server.mutex.AcquireWriterLock(-1);
+									_server.mutex.AcquireWriterLock(Timeout.Infinite);
 									try
 									{
 										foreach(KeyValuePair<uint, uint> _node in _server.CIDRList)
