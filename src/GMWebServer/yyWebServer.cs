@@ -259,8 +259,7 @@ namespace GMWebServer
 						uint ip, mask;
 						DecodeCIDR(_list[i], allowDNS, out ip, out mask);
 						ip = ip & mask;
-						KeyValuePair<uint, uint> t = new KeyValuePair<uint,uint>(ip, mask);
-						_newList.Add(t);
+						_newList.Add(new KeyValuePair<uint, uint>(ip, mask));
 					}
 				}
 				CIDRList = _newList;
@@ -331,7 +330,7 @@ namespace GMWebServer
 				{
 					try
 					{
-						ThreadPool.QueueUserWorkItem(new WaitCallback(GMWebServer.yyWebServer.ServerThread), new Wrapper(IPs[i], this));
+						ThreadPool.QueueUserWorkItem(new WaitCallback(ServerThread), new Wrapper(IPs[i], this));
 					}
 					catch
 					{
@@ -340,7 +339,7 @@ namespace GMWebServer
 			}
 
 			//Loopback too
-			ThreadPool.QueueUserWorkItem(new WaitCallback(GMWebServer.yyWebServer.ServerThread), new Wrapper(IPAddress.Loopback, this));
+			ThreadPool.QueueUserWorkItem(new WaitCallback(ServerThread), new Wrapper(IPAddress.Loopback, this));
 		}
 			
 		private static void ServerThread(Object stateInfo)
@@ -407,9 +406,8 @@ namespace GMWebServer
 						
 						if (allow)
 						{
-							string _local_ip = _client.Client.LocalEndPoint.ToString();
 							_server.Requests++;
-							ThreadPool.QueueUserWorkItem(new WaitCallback(GMWebServer.yyWebServer.ClientThread), new KeyValuePair<IPAddress, TcpClient>(_w.ip, _client));
+							ThreadPool.QueueUserWorkItem(new WaitCallback(ClientThread), new KeyValuePair<IPAddress, TcpClient>(_w.ip, _client));
 						}
 						else
 						{
@@ -438,7 +436,7 @@ namespace GMWebServer
 				NetworkStream _stream = _client.GetStream();
 				
 				byte[] _bytes = new byte[_client.ReceiveBufferSize];
-				_stream.Read(_bytes, 0, (int)_client.ReceiveBufferSize);
+				_stream.Read(_bytes, 0, _client.ReceiveBufferSize);
 				
 				string _request = Encoding.ASCII.GetString(_bytes);
 				string _filename = GetFileName(_request);
@@ -531,7 +529,7 @@ namespace GMWebServer
 					"HTTP/1.1 200 OK\nServer: GameMaker:Studio\nDate: Thu, 30 Jan 2014 09:08:00 GMT\nContent-Type: " 
 					+ _mime 
 					+ "\nConnection: close\nContent-Length: " 
-					+ (_len).ToString() 
+					+ _len.ToString() 
 					+ "\nContent-Range: bytes 0-" 
 					+ (_len - 1).ToString() 
 					+ @"/" 
@@ -617,7 +615,7 @@ namespace GMWebServer
 					"HTTP/1.1 200 OK\nServer: GameMaker:Studio\nDate: Thu, 30 Jan 2014 09:08:00 GMT\nContent-Type: " 
 					+ _mime
 					+ "\nConnection: close\nContent-Length: " 
-					+ (_len).ToString() 
+					+ _len.ToString() 
 					+ "\nContent-Range: bytes 0-" 
 					+ (_len - 1).ToString() 
 					+ @"/" 
